@@ -220,10 +220,11 @@ public class NewDirDialog : _NewDirDialog
     /// <summary>New directory name</summary>
     protected string cNewDir;
     /// <summary>
-    /// Listing of the target folder; the first element of each row is taken as the name. It is not
-    /// set in this class, so it must be filled before OK is pressed.
+    /// Listing of the target folder; the first element of each row is taken as the name. The
+    /// creator hands it in.
     /// </summary>
     protected __Array aFiles;
+    public NewDirDialog(DialogWindow oOwner, __Array aDir) : base(oOwner) { aFiles = aDir; }
     /// <summary>New directory name</summary>
     public virtual __Usual NewDir
     {

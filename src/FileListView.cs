@@ -19,6 +19,10 @@ public class FileListView : ListView
 	protected bool fAscending;			// Sort sequnce
 	protected int _nSelected;
 
+	public FileListView(DialogWindow oOwner, __Symbol symName, int x, int y, int nWidth, int nHeight) : base(oOwner, symName, x, y, nWidth, nHeight)
+	{
+	}
+
 	/// <summary>
 	/// The ColumnName property of the ListView class
 	/// </summary>
@@ -42,7 +46,7 @@ public class FileListView : ListView
 
 			// Sorting runs after the column and direction are set, because MySort and __Compare
 			// read both fields.
-			SortItems();
+			SortItems(SymbolTable.MYSORT);
 		}
 	}
 
@@ -176,42 +180,42 @@ public class FileListView : ListView
 		cTemp = (string)aFileArray.__GetElement(0);
 
 		oLVI = new ListViewItem();
-		oLVI.SetText((__Usual)cTemp, (__Usual)SymbolTable.name);
-		oLVI.SetValue((__Usual)cTemp, (__Usual)SymbolTable.name);
+		oLVI.SetText((__Usual)cTemp, (__Usual)SymbolTable.NAME);
+		oLVI.SetValue((__Usual)cTemp, (__Usual)SymbolTable.NAME);
 
 		// A numeric size is shown with thousands separators, for example 1234567 becomes
 		// "1,234,567" after trimming.
 		if (RT.IsNumeric(aFileArray.__GetElement(1)))
 		{
-			oLVI.SetText((__Usual)RT.AllTrim(RT.Transform(aFileArray.__GetElement(1), "999,999,999,999")), (__Usual)SymbolTable.size);
+			oLVI.SetText((__Usual)RT.AllTrim(RT.Transform(aFileArray.__GetElement(1), "999,999,999,999")), (__Usual)SymbolTable.SIZE);
 		}
 		else
 		{
-			oLVI.SetText((__Usual)RT.AsString(aFileArray.__GetElement(1)), (__Usual)SymbolTable.size);
+			oLVI.SetText((__Usual)RT.AsString(aFileArray.__GetElement(1)), (__Usual)SymbolTable.SIZE);
 		}
 
 		// A string size stores 0 as its value so that size sorting still compares numbers.
 		if (RT.IsString(aFileArray.__GetElement(1)))
 		{
-			oLVI.SetValue((__Usual)0, (__Usual)SymbolTable.size);
+			oLVI.SetValue((__Usual)0, (__Usual)SymbolTable.SIZE);
 		}
 		else
 		{
-			oLVI.SetValue(aFileArray.__GetElement(1), (__Usual)SymbolTable.size);
+			oLVI.SetValue(aFileArray.__GetElement(1), (__Usual)SymbolTable.SIZE);
 		}
 
-		oLVI.SetText((__Usual)RT.AsString(aFileArray.__GetElement(2)), (__Usual)SymbolTable.date);
-		oLVI.SetValue(aFileArray.__GetElement(2), (__Usual)SymbolTable.date);
+		oLVI.SetText((__Usual)RT.AsString(aFileArray.__GetElement(2)), (__Usual)SymbolTable.DATE);
+		oLVI.SetValue(aFileArray.__GetElement(2), (__Usual)SymbolTable.DATE);
 
-		oLVI.SetText(aFileArray.__GetElement(3), (__Usual)SymbolTable.time);
-		oLVI.SetValue(aFileArray.__GetElement(3), (__Usual)SymbolTable.time);
+		oLVI.SetText(aFileArray.__GetElement(3), (__Usual)SymbolTable.TIME);
+		oLVI.SetValue(aFileArray.__GetElement(3), (__Usual)SymbolTable.TIME);
 
-		oLVI.SetText(aFileArray.__GetElement(4), (__Usual)SymbolTable.attr);
-		oLVI.SetValue(aFileArray.__GetElement(4), (__Usual)SymbolTable.attr);
+		oLVI.SetText(aFileArray.__GetElement(4), (__Usual)SymbolTable.ATTR);
+		oLVI.SetValue(aFileArray.__GetElement(4), (__Usual)SymbolTable.ATTR);
 
-		this.AddItem((__Usual)(object)oLVI);
+		this.AddItem(new __Usual(oLVI));
 
-		return (__Usual)(object)this;
+		return new __Usual(this);
 	}
 
 	[ClipperCallingConvention(new string[] { "oEvent" })]
@@ -229,9 +233,9 @@ public class FileListView : ListView
 		{
 			if ((uint)RT.IVarGet(__Usual.ToObject(oEvent), "wParam") == VK_F5)
 			{
-				if (RT.IsMethod(__Usual.ToObject(Owner), (string)SymbolTable.refreshlistview))
+				if (RT.IsMethod(__Usual.ToObject(Owner), (string)SymbolTable.REFRESHLISTVIEW))
 				{
-					RT.Send(Owner, (__Usual)SymbolTable.refreshlistview, (__Usual)(object)this);
+					RT.Send(Owner, (__Usual)SymbolTable.REFRESHLISTVIEW, new __Usual(this));
 				}
 			}
 		}
@@ -279,7 +283,7 @@ public class FileListView : ListView
 
 		if (nRetVal == -1)
 		{
-			return (__Usual)(object)null;
+			return default(__Usual);
 		}
 		else
 		{
@@ -323,7 +327,7 @@ public class FileListView : ListView
 
 		if (oLVI != null)
 		{
-			cValue = (string)oLVI.GetValue((__Usual)SymbolTable.name);
+			cValue = (string)oLVI.GetValue((__Usual)SymbolTable.NAME);
 		}
 
 		return (__Usual)cValue;
@@ -341,7 +345,7 @@ public class FileListView : ListView
 		oLVI = __Usual.ToObject(FirstSelected());
 		while (oLVI != null)
 		{
-			RT.AAdd(oArray, (__Usual)oLVI);
+			RT.AAdd(oArray, new __Usual(oLVI));
 			oLVI = __Usual.ToObject(NextSelected());
 		}
 
@@ -371,34 +375,34 @@ public class FileListView : ListView
 		int nResult = 0;
 
 		// A column symbol not matched below leaves nResult at 0, so every pair compares equal.
-		if (symColumnName == SymbolTable.name)	// First sort by name, THEN by size
+		if (symColumnName == SymbolTable.NAME)	// First sort by name, THEN by size
 		{
-			x1 = RT.__InternalSend(oLVI1, "GetValue", new __Usual[] { (__Usual)SymbolTable.name });
-			x2 = RT.__InternalSend(oLVI2, "GetValue", new __Usual[] { (__Usual)SymbolTable.name });
-			y1 = RT.__InternalSend(oLVI1, "GetValue", new __Usual[] { (__Usual)SymbolTable.size });
-			y2 = RT.__InternalSend(oLVI2, "GetValue", new __Usual[] { (__Usual)SymbolTable.size });
+			x1 = RT.__InternalSend(oLVI1, "GetValue", new __Usual[] { (__Usual)SymbolTable.NAME });
+			x2 = RT.__InternalSend(oLVI2, "GetValue", new __Usual[] { (__Usual)SymbolTable.NAME });
+			y1 = RT.__InternalSend(oLVI1, "GetValue", new __Usual[] { (__Usual)SymbolTable.SIZE });
+			y2 = RT.__InternalSend(oLVI2, "GetValue", new __Usual[] { (__Usual)SymbolTable.SIZE });
 			nResult = (int)__Compare(x1, x2, y1, y2);
 		}
-		else if (symColumnName == SymbolTable.size)	// Sort by size
+		else if (symColumnName == SymbolTable.SIZE)	// Sort by size
 		{
-			x1 = RT.__InternalSend(oLVI1, "GetValue", new __Usual[] { (__Usual)SymbolTable.size });
-			x2 = RT.__InternalSend(oLVI2, "GetValue", new __Usual[] { (__Usual)SymbolTable.size });
+			x1 = RT.__InternalSend(oLVI1, "GetValue", new __Usual[] { (__Usual)SymbolTable.SIZE });
+			x2 = RT.__InternalSend(oLVI2, "GetValue", new __Usual[] { (__Usual)SymbolTable.SIZE });
 			nResult = (int)__Compare(x1, x2);
 		}
-		else if (symColumnName == SymbolTable.date)	// First sort by date, THEN by time
+		else if (symColumnName == SymbolTable.DATE)	// First sort by date, THEN by time
 		{
-			x1 = RT.__InternalSend(oLVI1, "GetValue", new __Usual[] { (__Usual)SymbolTable.date });
-			x2 = RT.__InternalSend(oLVI2, "GetValue", new __Usual[] { (__Usual)SymbolTable.date });
-			y1 = RT.__InternalSend(oLVI1, "GetValue", new __Usual[] { (__Usual)SymbolTable.time });
-			y2 = RT.__InternalSend(oLVI2, "GetValue", new __Usual[] { (__Usual)SymbolTable.time });
+			x1 = RT.__InternalSend(oLVI1, "GetValue", new __Usual[] { (__Usual)SymbolTable.DATE });
+			x2 = RT.__InternalSend(oLVI2, "GetValue", new __Usual[] { (__Usual)SymbolTable.DATE });
+			y1 = RT.__InternalSend(oLVI1, "GetValue", new __Usual[] { (__Usual)SymbolTable.TIME });
+			y2 = RT.__InternalSend(oLVI2, "GetValue", new __Usual[] { (__Usual)SymbolTable.TIME });
 			nResult = (int)__Compare(x1, x2, y1, y2);
 		}
-		else if (symColumnName == SymbolTable.time)	// First sort by time, THEN by date
+		else if (symColumnName == SymbolTable.TIME)	// First sort by time, THEN by date
 		{
-			y1 = RT.__InternalSend(oLVI1, "GetValue", new __Usual[] { (__Usual)SymbolTable.date });
-			y2 = RT.__InternalSend(oLVI2, "GetValue", new __Usual[] { (__Usual)SymbolTable.date });
-			x1 = RT.__InternalSend(oLVI1, "GetValue", new __Usual[] { (__Usual)SymbolTable.time });
-			x2 = RT.__InternalSend(oLVI2, "GetValue", new __Usual[] { (__Usual)SymbolTable.time });
+			y1 = RT.__InternalSend(oLVI1, "GetValue", new __Usual[] { (__Usual)SymbolTable.DATE });
+			y2 = RT.__InternalSend(oLVI2, "GetValue", new __Usual[] { (__Usual)SymbolTable.DATE });
+			x1 = RT.__InternalSend(oLVI1, "GetValue", new __Usual[] { (__Usual)SymbolTable.TIME });
+			x2 = RT.__InternalSend(oLVI2, "GetValue", new __Usual[] { (__Usual)SymbolTable.TIME });
 			nResult = (int)__Compare(x1, x2, y1, y2);
 		}
 
@@ -420,7 +424,7 @@ public class FileListView : ListView
 
 		if (nRetVal == -1)
 		{
-			return (__Usual)(object)null;
+			return default(__Usual);
 		}
 		else
 		{

@@ -194,7 +194,7 @@ namespace VulcanRTFuncs
             return new __Usual(m is PropertyInfo p ? p.GetValue(o) : ((FieldInfo)m).GetValue(o));
         }
         public static bool IsMethod(object o, string cName) => Member(o, cName) is MethodInfo;
-        public static __Usual Send(__Usual o, __Usual symMethod, params __Usual[] args) => __InternalSend(o, (string)(__Symbol)symMethod, args);
+        public static __Usual Send(__Usual o, __Usual symMethod, params __Usual[] args) => __InternalSend(o, symMethod.v.ToString(), args);
         /// <summary>Calls a method by name; a Clipper-style method gets the arguments as its array.</summary>
         public static __Usual __InternalSend(__Usual o, string cName, __Usual[] args)
         {

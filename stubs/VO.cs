@@ -9,12 +9,14 @@ using Vulcan;
 using WF = System.Windows.Forms;
 using RT = VulcanRTFuncs.Functions;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace Vulcan.VO
 {
     public class App
     {
-        /// <summary>Runs the message loop until the modeless window closes.</summary>
-        public virtual void Exec() => WF.Application.Run();
+        /// <summary>Runs the message loop until the window shown first closes.</summary>
+        public virtual void Exec() => WF.Application.Run(WF.Application.OpenForms[0]);
     }
 
     public class DialogWindow
@@ -31,7 +33,6 @@ namespace Vulcan.VO
             this.lModal = lModal;
             oWnd.Text = cCaption;
             oWnd.ClientSize = new Size(nWidth, nHeight);
-            if (!lModal) oWnd.FormClosed += (s, e) => WF.Application.ExitThread();
         }
         public void Show()
         {

@@ -224,6 +224,7 @@ public class NewDirDialog : _NewDirDialog
     /// creator hands it in.
     /// </summary>
     protected __Array aFiles;
+    /// <summary>Dialog over oOwner for a new folder in the folder listed by aDir</summary>
     public NewDirDialog(DialogWindow oOwner, __Array aDir) : base(oOwner) { aFiles = aDir; }
     /// <summary>New directory name</summary>
     public virtual __Usual NewDir

@@ -19,6 +19,7 @@ public class FileListView : ListView
 	protected bool fAscending;			// Sort sequnce
 	protected int _nSelected;
 
+	/// <summary>Creates the list on its owner window</summary>
 	public FileListView(DialogWindow oOwner, __Symbol symName, int x, int y, int nWidth, int nHeight) : base(oOwner, symName, x, y, nWidth, nHeight)
 	{
 	}

@@ -13,7 +13,7 @@ public class FileListView : ListView
 	private const uint VK_F5 = 0x74;
 	private const ushort LVNI_SELECTED = 0x0002;
 	private const ushort LVNI_BELOW = 0x0200;
-	private const uint LB_SETSEL = 0x0186;
+	private const uint LVIS_SELECTED = 0x0002;
 
 	protected __Symbol symColumnName;	//This is the symbol of the column
 	protected bool fAscending;			// Sort sequnce
@@ -123,7 +123,7 @@ public class FileListView : ListView
 
 		// Equal primary keys fall through to the secondary pair; if either secondary is NIL the
 		// result stays 0.
-		if (__Usual.__InexactEquals(x1, x2))
+		if (x1 == x2)
 		{
 			if (!RT.IsNil(y1) && !RT.IsNil(y2))
 			{
@@ -304,12 +304,12 @@ public class FileListView : ListView
 			oEvent = vulcan_args[0];
 		}
 
-		// Only losing focus sends the clear-selection message; gaining focus passes straight to
-		// the base class.
+		// Only losing focus clears the selection; gaining focus passes straight to the base
+		// class.
 		if (!RT.IVarGet(__Usual.ToObject(oEvent), "GotFocus"))
 		{
-			// The all-ones wParam is sent as is with index 0.
-			Win32.SendMessage(this.Handle(), LB_SETSEL, uint.MaxValue, 0);
+			// Index -1 takes every item, and a zero state clears the selected bit.
+			Win32.ListView_SetItemState(this.Handle(), -1, 0, LVIS_SELECTED);
 		}
 
 		return base.FocusChange(oEvent);

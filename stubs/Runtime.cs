@@ -25,8 +25,6 @@ namespace Vulcan
         public static bool operator <(__Usual a, __Usual b) => Cmp(a, b) < 0;
         public static bool operator >(__Usual a, __Usual b) => Cmp(a, b) > 0;
         public static bool operator !(__Usual a) => !(bool)a.v;
-        /// <summary>The = operator with SetExact off: a string equals another that it begins with.</summary>
-        public static bool __InexactEquals(__Usual a, __Usual b) => a.v is string s && b.v is string t ? s.StartsWith(t, StringComparison.Ordinal) : a == b;
         public static implicit operator __Usual(int n) => new __Usual(n);
         public static implicit operator __Usual(bool l) => new __Usual(l);
         public static implicit operator __Usual(string c) => new __Usual(c);

@@ -145,8 +145,9 @@ namespace Vulcan.VO
         {
             ((Native)oCtl).oVO = this;
             List.ColumnClick += (s, e) => { if (RT.IsMethod(oOwner, "ListViewColumnClick")) RT.Send(Owner, "ListViewColumnClick", new __Usual(new ListViewColumnClickEvent(this, aColumns[e.Column]))); };
-            List.GotFocus += (s, e) => FocusChange(new __Usual(new FocusChangeEvent(true)));
-            List.LostFocus += (s, e) => FocusChange(new __Usual(new FocusChangeEvent(false)));
+            // Enter and Leave: Mono's header takes the focus on a column click, where Windows leaves it with the list.
+            List.Enter += (s, e) => FocusChange(new __Usual(new FocusChangeEvent(true)));
+            List.Leave += (s, e) => FocusChange(new __Usual(new FocusChangeEvent(false)));
         }
 
         public void AddColumn(__Symbol symName, string cCaption, int nWidth)

@@ -85,6 +85,14 @@ namespace VulcanVOWin32APILibrary
             return -1;
         }
 
+        /// <summary>Sets the state bits in nMask (LVIS_SELECTED) as in nState on item i, or on every item when i is -1.</summary>
+        public static void ListView_SetItemState(IntPtr hWnd, int i, uint nState, uint nMask)
+        {
+            var lv = (System.Windows.Forms.ListView)Control.FromHandle(hWnd);
+            for (int n = 0; n < lv.Items.Count; n++)
+                if ((i == -1 || n == i) && (nMask & 2) != 0) lv.Items[n].Selected = (nState & 2) != 0;
+        }
+
         /// <summary>Hands the message to the control's own message handling.</summary>
         public static int SendMessage(IntPtr hWnd, uint nMsg, uint wParam, int lParam)
         {

@@ -115,11 +115,11 @@ public class Tests : IDisposable
     [Fact]
     public void ColumnNameSortsByThatColumn()
     {
-        FileListView oList = NewList(Row("b", 5, dJan1, "09:00:00"), Row("a", 9, dJan1, "09:00:00"), Row("dir", "<DIR>", dJan1, "09:00:00"), Row("a", 3, dJan1, "09:00:00"));
+        FileListView oList = NewList(Row("ab", 1, dJan1, "09:00:00"), Row("a", 9, dJan1, "09:00:00"), Row("dir", "<DIR>", dJan1, "09:00:00"), Row("a", 3, dJan1, "09:00:00"));
         oList.ColumnName = (__Symbol)"NAME";
-        Assert.Equal(new[] { "a=3", "a=9", "b=5", "dir=<DIR>" }, Texts(Native(oList)).Zip(Texts(Native(oList), 1), (a, b) => a + "=" + b));
+        Assert.Equal(new[] { "a=3", "a=9", "ab=1", "dir=<DIR>" }, Texts(Native(oList)).Zip(Texts(Native(oList), 1), (a, b) => a + "=" + b));
         oList.ColumnName = (__Symbol)"NAME";
-        Assert.Equal(new[] { "dir", "b", "a", "a" }, Texts(Native(oList)));
+        Assert.Equal(new[] { "dir", "ab", "a", "a" }, Texts(Native(oList)));
         Assert.Equal(new[] { "9", "3" }, Texts(Native(oList), 1).Skip(2));
     }
 
@@ -150,6 +150,11 @@ public class Tests : IDisposable
         oList.CurrentItemNo = 3;
         var aItems = ((__Array)__Usual.ToObject(oList.GetSelectedItems())).a.Select(u => (string)((ListViewItem)__Usual.ToObject(u)).GetValue((__Symbol)"NAME"));
         Assert.Equal(new[] { "b", "c" }, aItems);
+        var oOther = new WF.Button();
+        Native(oList).Parent.Controls.Add(oOther);
+        Native(oList).Focus();
+        oOther.Focus();
+        Assert.Equal(0, (int)oList.CurrentItemNo);
     }
 
     [Fact]

@@ -300,7 +300,7 @@ static internal class SymbolTable
     internal static readonly __Symbol SETKEY = "SETKEY";
     internal static readonly __Symbol DIALOGWINDOW = "DIALOGWINDOW";
     internal static readonly __Symbol SLEINIT = "SLEINIT";
-    internal static readonly __Symbol XxMarker = "_XX";
+    internal static readonly __Symbol __XX = "_XX";
     internal static readonly __Symbol FTPDELETEFILE = "FTPDELETEFILE";
     internal static readonly __Symbol FTPGETFILE = "FTPGETFILE";
     internal static readonly __Symbol FTPCREATEDIR = "FTPCREATEDIR";
@@ -360,7 +360,7 @@ static internal class SymbolTable
     internal static readonly __Symbol INPUTTEXT = "INPUTTEXT";
     internal static readonly __Symbol SC_INPUTTEXT = "SC_INPUTTEXT";
     internal static readonly __Symbol __INPUTDIALOG = "_INPUTDIALOG";
-    internal static readonly __Symbol XMarker = "_X";
+    internal static readonly __Symbol __X = "_X";
     internal static readonly __Symbol REFRESHLB = "REFRESHLB";
     internal static readonly __Symbol FIXEDTEXT1 = "FIXEDTEXT1";
     internal static readonly __Symbol NEWDIR = "NEWDIR";

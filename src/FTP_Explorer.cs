@@ -24,9 +24,9 @@ public class WinIniFileSpec : IniFileSpec
         __Usual sSection = default; __Usual sEntry = default; __Usual nDefault = default;
         if (__args != null)
         {
-            if (__args.Length > 0) sSection=(__Usual)__args[0];
-            if (__args.Length > 1) sEntry=(__Usual)__args[1];
-            if (__args.Length > 2) nDefault=(__Usual)__args[2];
+            if (__args.Length > 0) sSection=__args[0];
+            if (__args.Length > 1) sEntry=__args[1];
+            if (__args.Length > 2) nDefault=__args[2];
         }
         // Every string marshalled to a native pointer is recorded here so the finally block can
         // release it, even when the API call throws.
@@ -36,8 +36,7 @@ public class WinIniFileSpec : IniFileSpec
             // A missing or nil default turns into 0, which is what GetProfileInt then returns for
             // an absent entry.
             RT.Default(ref nDefault, 0);
-            int result =  (int)Win32.GetProfileInt(new __Psz(CompilerServices.String2Psz((string)sSection, __vStrings)), new __Psz(CompilerServices.String2Psz((string)sEntry, __vStrings)), (int)(nDefault));
-            return result ;
+            return Win32.GetProfileInt(new __Psz(CompilerServices.String2Psz((string)sSection, __vStrings)), new __Psz(CompilerServices.String2Psz((string)sEntry, __vStrings)), (int)nDefault);
         }
         finally
         {
@@ -50,7 +49,7 @@ public class WinIniFileSpec : IniFileSpec
     public override unsafe __Usual @GetSection(params __Usual[] __args)  
     {
         __Usual sSection = default;
-        if (__args != null && __args.Length > 0) sSection=(__Usual)__args[0];
+        if (__args != null && __args.Length > 0) sSection=__args[0];
         List<IntPtr> __vStrings = new List<IntPtr>();
         try
         {
@@ -94,9 +93,9 @@ public class WinIniFileSpec : IniFileSpec
         __Usual sSection = default; __Usual sEntry = default; __Usual sDefault = default;
         if (__args != null)
         {
-            if (__args.Length > 0) sSection=(__Usual)__args[0];
-            if (__args.Length > 1) sEntry=(__Usual)__args[1];
-            if (__args.Length > 2) sDefault=(__Usual)__args[2];
+            if (__args.Length > 0) sSection=__args[0];
+            if (__args.Length > 1) sEntry=__args[1];
+            if (__args.Length > 2) sDefault=__args[2];
         }
         List<IntPtr> __vStrings = new List<IntPtr>();
         try
@@ -127,9 +126,9 @@ public class WinIniFileSpec : IniFileSpec
         __Usual sSection = default; __Usual sEntry = default; __Usual nInt = default;
         if (__args != null)
         {
-            if (__args.Length > 0) sSection=(__Usual)__args[0];
-            if (__args.Length > 1) sEntry=(__Usual)__args[1];
-            if (__args.Length > 2) nInt=(__Usual)__args[2];
+            if (__args.Length > 0) sSection=__args[0];
+            if (__args.Length > 1) sEntry=__args[1];
+            if (__args.Length > 2) nInt=__args[2];
         }
         List<IntPtr> __vStrings = new List<IntPtr>();
         try
@@ -153,9 +152,9 @@ public class WinIniFileSpec : IniFileSpec
         __Usual sSection = default; __Usual sEntry = default; __Usual sString = default;
         if (__args != null)
         {
-            if (__args.Length > 0) sSection=(__Usual)__args[0];
-            if (__args.Length > 1) sEntry=(__Usual)__args[1];
-            if (__args.Length > 2) sString=(__Usual)__args[2];
+            if (__args.Length > 0) sSection=__args[0];
+            if (__args.Length > 1) sEntry=__args[1];
+            if (__args.Length > 2) sString=__args[2];
         }
         List<IntPtr> __vStrings = new List<IntPtr>();
         try
@@ -252,8 +251,8 @@ public class NewDirDialog : _NewDirDialog
         string cTemp = "";
         // Case is ignored for the duplicate check: both the typed name and each listed name are
         // upper-cased before they are compared.
-        cTemp = RT.Upper((string)this.oDCNewDir.TextValue);
-        if ((int)RT.AScan((__Usual)aFiles, (__Usual)(Codeblock)new DelegateCodeBlock(new UsualDelegate<__Usual, __Usual>((__Usual o) =>
+        cTemp = RT.Upper(this.oDCNewDir.TextValue);
+        if ((int)RT.AScan((__Usual)aFiles, (__Usual)new DelegateCodeBlock(new UsualDelegate<__Usual, __Usual>((__Usual o) =>
             (__Usual)(RT.Upper((string)((__Array)__Usual.ToObject(o)).__GetElement(0)) == cTemp)))) > 0)
         {
             // On a duplicate the dialog stays open so the user can enter another name. The message
@@ -267,7 +266,7 @@ public class NewDirDialog : _NewDirDialog
         {
             // The name is stored as typed, not upper-cased, so the original casing reaches whoever
             // creates the folder.
-            cNewDir = (string)this.oDCNewDir.TextValue;
+            cNewDir = this.oDCNewDir.TextValue;
             this.EndDialog(1);
         }
         return default(__Usual);

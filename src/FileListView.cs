@@ -70,7 +70,7 @@ public class FileListView : ListView
 
 			if (oLVI != null)
 			{
-				nResult = (int)oLVI.ItemIndex;
+				nResult = oLVI.ItemIndex;
 			}
 
 			return (__Usual)nResult;
